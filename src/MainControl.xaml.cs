@@ -167,11 +167,11 @@ namespace Ixtelin.Synapse3.Hue
             }
             else
             {
-                // The FileStream opens with ReadWrite sharing, but the StreamReader opens the path
-                // a second time and does its own reading.
+                // Reads through the FileStream, so its ReadWrite sharing lets a file that another
+                // process is writing be read.
                 using (FileStream fs = new FileStream(_filePath, FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                 {
-                    using (StreamReader sr = new StreamReader(_filePath))
+                    using (StreamReader sr = new StreamReader(fs))
                     {
                         string fileContent = sr.ReadToEnd();
                         _setting = JsonConvert.DeserializeObject<HueSetting>(fileContent);
@@ -482,10 +482,14 @@ namespace Ixtelin.Synapse3.Hue
             var PluginContent = (ContentControl)mainWindow.FindName("pluginContent");
             Thickness margin = new Thickness(0, 0, 0, 0);
             PluginContent.Margin = margin;
+            LoadHueSettings();
 
             _worker = new BackgroundWorker();
             _worker.DoWork += _worker_DoWork;
             _worker.RunWorkerCompleted += _worker_RunWorkerCompleted;
+            // Unloaded keeps this subscription when the high-contrast theme switches, so it is
+            // removed before it is added.
+            _philipsHueClient.OnStatusChanged -= _philipsHueClient_OnStatusChanged;
             _philipsHueClient.OnStatusChanged += _philipsHueClient_OnStatusChanged;
 
             // Background-priority dispatch lets the first layout pass finish before ShowBridge

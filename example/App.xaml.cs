@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Ixtelin.Synapse3.Hue.Example
+{
+    public partial class App : Application
+    {
+    }
+}
