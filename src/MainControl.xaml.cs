@@ -221,9 +221,10 @@ namespace Ixtelin.Synapse3.Hue
             }
             else
             {
-                // Detaches from the singleton client so a control that is no longer shown does not
-                // keep receiving status events or keep itself alive.
+                // Detaches from the singleton client and the static language event so a control
+                // that is no longer shown does not keep receiving events or keep itself alive.
                 _philipsHueClient.OnStatusChanged -= _philipsHueClient_OnStatusChanged;
+                UtilityFunctions.LanguageChange -= UtilityFunctions_LanguageChange;
                 _worker.DoWork -= _worker_DoWork;
                 _worker.RunWorkerCompleted -= _worker_RunWorkerCompleted;
                 
@@ -447,7 +448,6 @@ namespace Ixtelin.Synapse3.Hue
                     case PhilipsHueStatus.PAIR_FROM_KV:
                         // PAIR_FROM_KV reuses the WHITE_BALANCE_COLOR group selection.
                         _viewModel.SelectGroup(PhilipsHueStatus.WHITE_BALANCE_COLOR);
-                        OnSelectedGroupDone();
                         if (_viewModel.SelectedGroup == null)
                         {
                             Brightness.Visibility = Visibility.Collapsed;
@@ -487,10 +487,12 @@ namespace Ixtelin.Synapse3.Hue
             _worker = new BackgroundWorker();
             _worker.DoWork += _worker_DoWork;
             _worker.RunWorkerCompleted += _worker_RunWorkerCompleted;
-            // Unloaded keeps this subscription when the high-contrast theme switches, so it is
-            // removed before it is added.
+            // Unloaded keeps these subscriptions when the high-contrast theme switches, so they
+            // are removed before they are added.
             _philipsHueClient.OnStatusChanged -= _philipsHueClient_OnStatusChanged;
             _philipsHueClient.OnStatusChanged += _philipsHueClient_OnStatusChanged;
+            UtilityFunctions.LanguageChange -= UtilityFunctions_LanguageChange;
+            UtilityFunctions.LanguageChange += UtilityFunctions_LanguageChange;
 
             // Background-priority dispatch lets the first layout pass finish before ShowBridge
             // runs its synchronous bridge lookup.
@@ -687,7 +689,8 @@ namespace Ixtelin.Synapse3.Hue
                 // 21 is the plugin-list value whose key names this module's menu entry; no match
                 // gives a null MenuItem.
                 userNavigationModel.MenuItem = UtilityFunctions.pluginListDictionary.Where(p => p.Value == 21).Select(p => p.Key).FirstOrDefault();
-                userNavigationModel.SubMenuItem = tiSelected.Header.ToString();
+                // The header is a Grid around the tab's label, so the label's text names the tab.
+                userNavigationModel.SubMenuItem = ((tiSelected.Header as Grid).Children[0] as Label).Content?.ToString();
                 userNavigationModel.SubMenuItemIndex = tbPluginSubMenu.SelectedIndex;
                 userNavigationModel.IsCurrent = true;
                 userNavigationModel.DeviceName = Constants.IXTELIN_HUE_MODULE?.ToUpperInvariant();
@@ -1161,7 +1164,8 @@ namespace Ixtelin.Synapse3.Hue
                     MainGrid.IsEnabled = true;
                     Brightness.IsEnabled = LightingEffects.IsEnabled = true;
                     cmbGroup.IsEnabled = true;
-                    btnHueMode.IsEnabled = true;
+                    // While the worker runs the toggle stays disabled; RunWorkerCompleted enables it.
+                    btnHueMode.IsEnabled = _worker == null || !_worker.IsBusy;
                     EnableDisableBridge();
                     // Brightness is hidden after every refresh; status cases that have a selected
                     // group make it visible again afterwards.
