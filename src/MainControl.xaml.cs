@@ -352,12 +352,14 @@ namespace Ixtelin.Synapse3.Hue
                         }
                         break;
                     case PhilipsHueStatus.UNAUTHORIZED:
-                        btnHueMode.Visibility = Visibility.Collapsed;                        HuePages("BridgeNotFound");
+                        btnHueMode.Visibility = Visibility.Collapsed;
+                        HuePages("BridgeNotFound");
                         txtError.Text = Application.Current.TryFindResource("UpdateRequired")?.ToString();
                         txtErrorDesc.Text = Application.Current.TryFindResource("UpdateAppDesc")?.ToString();
                         break;
                     case PhilipsHueStatus.UNAUTHORIZED_GUEST:
-                        btnHueMode.Visibility = Visibility.Collapsed;                        HuePages("BridgeNotFound");
+                        btnHueMode.Visibility = Visibility.Collapsed;
+                        HuePages("BridgeNotFound");
                         txtError.Text = Application.Current.TryFindResource("UpdateRequired")?.ToString();
                         txtErrorDesc.Text = Application.Current.TryFindResource("UpdateAppDesc")?.ToString();                        
                         break;
@@ -373,7 +375,8 @@ namespace Ixtelin.Synapse3.Hue
                         // A DONE_COMPLETE caused by this control's own pairing call is ignored;
                         // otherwise the toggle is forced off and the bridge is shown as not
                         // connected.
-                        if (_waitingForDoneComplete) return;                        btnHueMode.Visibility = Visibility.Visible;
+                        if (_waitingForDoneComplete) return;
+                        btnHueMode.Visibility = Visibility.Visible;
                         btnHueMode.IsChecked = false;
                         SetHueBridgeState();
                         HuePages("BridgeNotConnected");
@@ -416,7 +419,8 @@ namespace Ixtelin.Synapse3.Hue
                         OnSelectedGroupDone();
                         Brightness.Visibility = Visibility.Visible;
                         break;
-                    case PhilipsHueStatus.CONVERTING_COMPLETED:                        ShowBridge();
+                    case PhilipsHueStatus.CONVERTING_COMPLETED:
+                        ShowBridge();
                         ShowRefreshAnimation();
                         break;
                     case PhilipsHueStatus.ACTIVATION_DONE_COMPLETED:
