@@ -46,8 +46,8 @@ namespace Ixtelin.Synapse3.Hue
         /// One-second timer that drives the FinishPair progress bar; Reset always disables it, so
         /// leaving the FinishPair page stops the countdown.
         /// </summary>
-        DispatcherTimer _dispatcher = new DispatcherTimer();
-        bool _lightingMode;
+        DispatcherTimer _pairingTimer = new DispatcherTimer();
+        bool _isAdvanceMode;
         private int timeLapse = 0;
         private HueViewModel.HueViewModel _viewModel = null;
         PhilipsHueHttpClient _philipsHueHttpClient = null;
@@ -267,18 +267,18 @@ namespace Ixtelin.Synapse3.Hue
         /// Raised by the singleton client, possibly from a background thread; all handling is
         /// marshalled to the UI thread.
         /// </summary>
-        private void _philipsHueClient_OnStatusChanged(PhilipsHueStatus obj)
+        private void _philipsHueClient_OnStatusChanged(PhilipsHueStatus status)
         {
             Dispatcher.Invoke(() =>
             {
-                RzLogger.WriteLine("_philipsHueClient_OnStatusChanged before filter:" + obj);
-                if (!FilterStatusIfBridgeIsDisable(obj)) return;
+                RzLogger.WriteLine("_philipsHueClient_OnStatusChanged before filter:" + status);
+                if (!FilterStatusIfBridgeIsDisable(status)) return;
 
-                RzLogger.WriteLine("_philipsHueClient_OnStatusChanged after filter:" + obj);
+                RzLogger.WriteLine("_philipsHueClient_OnStatusChanged after filter:" + status);
                 // Clears any busy state before each status is applied; cases that start new work
                 // call ShowRefreshAnimation again afterwards.
                 AfterRefreshDone();
-                switch (obj)
+                switch (status)
                 {
                     case PhilipsHueStatus.BRIDGE_REQUEST_ABORTED:
                         break;
@@ -346,7 +346,7 @@ namespace Ixtelin.Synapse3.Hue
                     case PhilipsHueStatus.FIRMWARE_UPDATING:
                         // FIRMWARE_UPDATING can repeat; while the countdown timer runs, the
                         // FinishPair page is not reset and restarted.
-                        if (!_dispatcher.IsEnabled)
+                        if (!_pairingTimer.IsEnabled)
                         {
                             HuePages("FinishPair");
                         }
@@ -483,9 +483,9 @@ namespace Ixtelin.Synapse3.Hue
         private void MainControl_Loaded(object sender, RoutedEventArgs e)
         {
             var mainWindow = Window.GetWindow(this);
-            var PluginContent = (ContentControl)mainWindow.FindName("pluginContent");
+            var pluginContent = (ContentControl)mainWindow.FindName("pluginContent");
             Thickness margin = new Thickness(0, 0, 0, 0);
-            PluginContent.Margin = margin;
+            pluginContent.Margin = margin;
             LoadHueSettings();
 
             _worker = new BackgroundWorker();
@@ -614,9 +614,9 @@ namespace Ixtelin.Synapse3.Hue
                     updateTabStyle(ti, false);
                     IsMouseUp = true;
                     var mainWindow = Window.GetWindow(this);
-                    var PluginContent = (ContentControl)mainWindow.FindName("pluginContent");
+                    var pluginContent = (ContentControl)mainWindow.FindName("pluginContent");
                     Thickness margin = new Thickness(0, 0, 0, 0);
-                    PluginContent.Margin = margin;
+                    pluginContent.Margin = margin;
                 }
                 else
                 {
@@ -637,7 +637,7 @@ namespace Ixtelin.Synapse3.Hue
                 {
                     return;
                 }
-                _lightingMode = e.IsAdvanceMode;
+                _isAdvanceMode = e.IsAdvanceMode;
                 if (e.IsAdvanceMode)
                     LightingEffects.IsEnabled = false;
                 else
@@ -670,8 +670,8 @@ namespace Ixtelin.Synapse3.Hue
                     IsMouseUp = true;
                     TabItem ti = (TabItem)sender;
                     Grid grid = ti.Header as Grid;
-                    Label textResult = grid.Children[0] as Label;
-                    textResult.Opacity = 1;
+                    Label headerLabel = grid.Children[0] as Label;
+                    headerLabel.Opacity = 1;
                     updateTabStyle(ti, false);
                     ((TabItem)sender).IsSelected = true;
                     tbPluginSubMenu.SelectedItem = ((TabItem)sender);                    
@@ -715,10 +715,10 @@ namespace Ixtelin.Synapse3.Hue
             var tiSelected = tbPluginSubMenu.SelectedItem as TabItem;
 
             Grid grid = tiSelected.Header as Grid;
-            Label textResult = grid.Children[0] as Label;
+            Label headerLabel = grid.Children[0] as Label;
 
             Label label = (Label)sender;
-            if (label.Name.ToString() != textResult.Name.ToString())
+            if (label.Name.ToString() != headerLabel.Name.ToString())
             {
                 Control ctrTitle = (Control)tbPluginSubMenu.FindName(label.Name.ToString());
                 if (ctrTitle != null) ctrTitle.Opacity = 0.5;
@@ -742,10 +742,10 @@ namespace Ixtelin.Synapse3.Hue
             var tiSelected = tbPluginSubMenu.SelectedItem as TabItem;
 
             Grid grid = tiSelected.Header as Grid;
-            Label textResult = grid.Children[0] as Label;
+            Label headerLabel = grid.Children[0] as Label;
 
             Label label = (Label)sender;
-            if (label.Content.ToString() != textResult.Content.ToString())
+            if (label.Content.ToString() != headerLabel.Content.ToString())
             {
                 Control ctrTitle = label;
                 if (ctrTitle != null)
@@ -844,7 +844,7 @@ namespace Ixtelin.Synapse3.Hue
                     Brightness.IsEnabled = true;
                     // In advanced effect mode the combined effects panel stays disabled even when
                     // Synapse has control.
-                    LightingEffects.IsEnabled = !_lightingMode;
+                    LightingEffects.IsEnabled = !_isAdvanceMode;
                 }
                 if (btnHueMode.IsChecked ?? false)
                 {
@@ -912,12 +912,12 @@ namespace Ixtelin.Synapse3.Hue
                     case "FinishPair":
                         FinishPair.Visibility = Visibility.Visible;
                         timeLapse = 0;
-                        // Together with Dispatcher_Tick this gives a 120-second fill: one tick per
-                        // second, 120 ticks to reach 100.
-                        _dispatcher.Interval = new TimeSpan(0, 0, 1);
-                        _dispatcher.Tick -= Dispatcher_Tick;
-                        _dispatcher.Tick += Dispatcher_Tick;
-                        _dispatcher.Start();
+                        // Together with PairingTimer_Tick this gives a 120-second fill: one tick
+                        // per second, 120 ticks to reach 100.
+                        _pairingTimer.Interval = new TimeSpan(0, 0, 1);
+                        _pairingTimer.Tick -= PairingTimer_Tick;
+                        _pairingTimer.Tick += PairingTimer_Tick;
+                        _pairingTimer.Start();
                         break;
 
                     case "Retry":
@@ -997,7 +997,7 @@ namespace Ixtelin.Synapse3.Hue
             return true;
         }
 
-        private void Dispatcher_Tick(object sender, EventArgs e)
+        private void PairingTimer_Tick(object sender, EventArgs e)
         {
             timeLapse++;
             // Seconds elapsed as a percentage of 120 seconds, e.g. 30 ticks gives 30/120*100 = 25,
@@ -1007,7 +1007,7 @@ namespace Ixtelin.Synapse3.Hue
             ProgressFill.Value = value;
             if (value >= 100)
             {
-                _dispatcher.IsEnabled = false;
+                _pairingTimer.IsEnabled = false;
             }
         }
 
@@ -1101,9 +1101,9 @@ namespace Ixtelin.Synapse3.Hue
 
         private void Reset()
         {
-            if (_dispatcher != null)
+            if (_pairingTimer != null)
             {
-                _dispatcher.IsEnabled = false;
+                _pairingTimer.IsEnabled = false;
             }
             ProgressFill.Value = 0;
             CanvasV2.Opacity = 1;
