@@ -169,7 +169,7 @@ namespace Ixtelin.Synapse3.Hue
             {
                 // Reads through the FileStream, so its ReadWrite sharing lets a file that another
                 // process is writing be read.
-                using (FileStream fs = new FileStream(_filePath, FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                using (FileStream fs = new FileStream(_filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     using (StreamReader sr = new StreamReader(fs))
                     {
@@ -484,8 +484,7 @@ namespace Ixtelin.Synapse3.Hue
         {
             var mainWindow = Window.GetWindow(this);
             var pluginContent = (ContentControl)mainWindow.FindName("pluginContent");
-            Thickness margin = new Thickness(0, 0, 0, 0);
-            pluginContent.Margin = margin;
+            pluginContent.Margin = new Thickness(0, 0, 0, 0);
             LoadHueSettings();
 
             _worker = new BackgroundWorker();
@@ -615,8 +614,7 @@ namespace Ixtelin.Synapse3.Hue
                     IsMouseUp = true;
                     var mainWindow = Window.GetWindow(this);
                     var pluginContent = (ContentControl)mainWindow.FindName("pluginContent");
-                    Thickness margin = new Thickness(0, 0, 0, 0);
-                    pluginContent.Margin = margin;
+                    pluginContent.Margin = new Thickness(0, 0, 0, 0);
                 }
                 else
                 {
@@ -653,7 +651,7 @@ namespace Ixtelin.Synapse3.Hue
         /// Turns vertical wheel input into horizontal scrolling; e.Delta is usually ±120 per notch,
         /// so each notch moves 120 units.
         /// </summary>
-        private void ConnectedBulbs_PreviewMouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)
+        private void ConnectedBulbs_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
             ScrollViewer scroll = (ScrollViewer)sender;
             scroll.ScrollToHorizontalOffset(scroll.HorizontalOffset + e.Delta);
@@ -673,8 +671,8 @@ namespace Ixtelin.Synapse3.Hue
                     Label headerLabel = grid.Children[0] as Label;
                     headerLabel.Opacity = 1;
                     updateTabStyle(ti, false);
-                    ((TabItem)sender).IsSelected = true;
-                    tbPluginSubMenu.SelectedItem = ((TabItem)sender);                    
+                    ti.IsSelected = true;
+                    tbPluginSubMenu.SelectedItem = ti;                    
                 }
                 else if (sender is Label)
                 {
@@ -709,7 +707,7 @@ namespace Ixtelin.Synapse3.Hue
             }
         }
 
-        private void TabItem_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void TabItem_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             isMouseDown = true;
             var tiSelected = tbPluginSubMenu.SelectedItem as TabItem;
@@ -718,9 +716,9 @@ namespace Ixtelin.Synapse3.Hue
             Label headerLabel = grid.Children[0] as Label;
 
             Label label = (Label)sender;
-            if (label.Name.ToString() != headerLabel.Name.ToString())
+            if (label.Name != headerLabel.Name)
             {
-                Control ctrTitle = (Control)tbPluginSubMenu.FindName(label.Name.ToString());
+                Control ctrTitle = (Control)tbPluginSubMenu.FindName(label.Name);
                 if (ctrTitle != null) ctrTitle.Opacity = 0.5;
             }
         }
@@ -732,9 +730,8 @@ namespace Ixtelin.Synapse3.Hue
         private void TabItem_MouseEnter(object sender, MouseEventArgs e)
         {
             Label label = (Label)sender;
-            Control ctrTitle = label;
-            if (ctrTitle != null)
-                ctrTitle.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFFFFF"));
+            if (label != null)
+                label.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFFFFF"));
         }
 
         private void TabItem_MouseLeave(object sender, MouseEventArgs e)
@@ -747,11 +744,10 @@ namespace Ixtelin.Synapse3.Hue
             Label label = (Label)sender;
             if (label.Content.ToString() != headerLabel.Content.ToString())
             {
-                Control ctrTitle = label;
-                if (ctrTitle != null)
+                if (label != null)
                 {
-                    ctrTitle.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#4CFFFFFF"));
-                    ctrTitle.Opacity = 1;
+                    label.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#4CFFFFFF"));
+                    label.Opacity = 1;
                 }
             }
         }
@@ -809,7 +805,7 @@ namespace Ixtelin.Synapse3.Hue
 
             // Pair() is called on the UI thread even though it is queued through Task.Run;
             // _waitingForDoneComplete is set first so the resulting DONE_COMPLETE is skipped.
-            Task.Run((() => Dispatcher.Invoke((() =>
+            Task.Run(() => Dispatcher.Invoke(() =>
             {
                 if (btnHueMode.IsChecked == true)
                 {
@@ -818,7 +814,7 @@ namespace Ixtelin.Synapse3.Hue
                     ShowRefreshAnimation();
                     btnHueMode.Visibility = Visibility.Visible;
                 }
-            }))));
+            }));
 
             if (btnHueMode.IsChecked == false)
             {
@@ -849,12 +845,12 @@ namespace Ixtelin.Synapse3.Hue
                 if (btnHueMode.IsChecked ?? false)
                 {
                     cmbGroup.Visibility = Visibility.Visible;
-                    HueCondition.Text = (TryFindResource("HueWithSynapse"))?.ToString();
+                    HueCondition.Text = TryFindResource("HueWithSynapse")?.ToString();
                     DisableBridge.Visibility = Visibility.Collapsed;
                 }
                 else
                 {
-                    HueCondition.Text = (TryFindResource("EnableHueText"))?.ToString();
+                    HueCondition.Text = TryFindResource("EnableHueText")?.ToString();
                     DisableBridge.Visibility = Visibility.Visible;
                     cmbGroup.Visibility = Visibility.Collapsed;
                 }
@@ -956,8 +952,7 @@ namespace Ixtelin.Synapse3.Hue
 
         private void SetProductNameProductBar()
         {
-            Application currentApp = Application.Current;
-            var productName = UtilityFunctions.FindElementByName<TextBlock>(currentApp.MainWindow, "txtProductName");
+            var productName = UtilityFunctions.FindElementByName<TextBlock>(Application.Current.MainWindow, "txtProductName");
             if (productName != null)
             {
                 productName.Text = _viewModel?.Bridge?.Name;
@@ -1034,10 +1029,10 @@ namespace Ixtelin.Synapse3.Hue
 
                 if (_viewModel.SelectedGroup != null)
                 {
-                    Task.Run((() =>
+                    Task.Run(() =>
                     {
                         _philipsHueHttpClient?.SelectGroup(_viewModel.SelectedGroup);
-                    }));
+                    });
                 }
             }
 
@@ -1066,18 +1061,18 @@ namespace Ixtelin.Synapse3.Hue
 
                 Brightness.OnLoad();
                 _viewModel.NotifyProperties();
-                ApplicationSetting._instance.CurrentDevice = new DeviceInfo( ApplicationSetting._instance.PlugedDevices.FirstOrDefault(x => x.Product_ID == 0x00000301));
+                ApplicationSetting._instance.CurrentDevice = new DeviceInfo(device);
                 ApplicationSetting._instance.ActiveProfile = new ProfileControllerClient().GetActiveProfileByDeviceHandle(ApplicationSetting._instance.CurrentDevice.ConvertDevice().Handle);
                 LightingEffects.OnLoad();
             });
         }
 
-        private void btnClearAvatar_Click(object sender, System.Windows.RoutedEventArgs e)
+        private void btnClearAvatar_Click(object sender, RoutedEventArgs e)
         {
             rzClearAvatarPop.IsOpen = true;
 
         }
-        private void btnDeleteConfirm_Click(object sender, System.Windows.RoutedEventArgs e)
+        private void btnDeleteConfirm_Click(object sender, RoutedEventArgs e)
         {
             rzClearAvatarPop.IsOpen = false;
             ShowRefreshAnimation();
